@@ -77,5 +77,23 @@ namespace Tests {
             Assert.Equal("Timeout", Assert.Throws<InvalidDataException>(() => wrongChecksum.getMessage()).Message);
             Assert.True(new Tree(5, 0, port).isNullTree());
         }
+
+        [Fact]
+        public void cutAndWrongRepliesAreAskedAgain() {
+            VM590Stub.Program.openPort(port);
+            byte[] request = { 2, 2, 2, 78, 0, 78, 3 };
+            new Thread(() => {
+                VM590Stub.Program.readRequest();
+                VM590Stub.Program.sendBytes(new byte[] { 2, 3, 3, 78 });
+                VM590Stub.Program.readRequest();
+                VM590Stub.Program.sendBytes(new byte[] { 2, 3, 3, 78, 0, 5, 75, 3 });
+                for (int i = 0; i < 6; i++) {
+                    VM590Stub.Program.readRequest();
+                    VM590Stub.Program.sendBytes(new byte[] { 2, 3, 3, 78, 0, 5, 0, 3 });
+                }
+            }).Start();
+            Assert.Equal(new byte[] { 78, 0, 5 }, new Communication(request, port).getMessage());
+            Assert.Null(new Communication(request, port).getMessage());
+        }
     }
 }

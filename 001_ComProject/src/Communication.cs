@@ -58,15 +58,13 @@ namespace ComProject
             }
             catch (TimeoutException)
             {
-                // Up to five timeouts restart the whole exchange from inside this read, and the 0
-                // returned here still reaches the caller as a byte.
+                // Up to five timeouts end this read, and getMessage restarts the whole exchange.
                 if (timeouts < 5)
                 {
                     RecieveStr = null;
                     checksum = 0;
                     timeouts++;
-                    getMessage();
-                    return 0;
+                    throw;
                 }
                 sp.Close();
                 throw new InvalidDataException("Timeout");
@@ -132,9 +130,11 @@ namespace ComProject
                 Send();
                 bool b = CheckCheckSum();
 
-                // A failed frame is retried by recursion while timeouts stays below five.
+                // A failed frame counts as a retry too, and is retried by recursion while timeouts
+                // stays below five.
                 if (!b && timeouts < 5)
                 {
+                    timeouts++;
                     RecieveStr = null;
                     checksum = 0;
                     return getMessage();
@@ -150,6 +150,11 @@ namespace ComProject
             {
                 sp.Close();
                 throw new IOException("Port");
+            }
+            catch (TimeoutException)
+            {
+                // A read timed out: the whole exchange starts again on the open port.
+                return getMessage();
             }
             return RecieveStr;
         }

@@ -87,7 +87,8 @@ namespace ForestLib {
 
                     ((Area)areas[Convert.ToInt32(splitString[0])]).addTree(splitString);
                     line = myStream.ReadLine();
-                } catch (ArgumentOutOfRangeException a) {
+                } catch (Exception a) {
+                    myStream.Close();
                     throw a;
                 }
             }

@@ -3,12 +3,13 @@
 // It makes a pseudo-terminal, links its slave side at PORT and answers the library's request
 // frames (2, length, length, data, XOR of the data, 3) in the same framing, from the trees of
 // TREEFILE, a ';' file as TreeHolder.saveToFile writes it. Stop it by ending the process.
+// A test can also play a faulty device with openPort, readRequest and sendBytes.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
 
 namespace VM590Stub {
-    class Program {
+    public class Program {
         [DllImport("libc")]
         static extern int posix_openpt(int flags);
         [DllImport("libc")]
@@ -37,6 +38,15 @@ namespace VM590Stub {
             for (int i = 0; i < lines.Length; i++)
                 trees[i] = Array.ConvertAll(lines[i].Split(';'), Convert.ToInt32);
 
+            openPort(args[0]);
+            while (true)
+                answer(readRequest());
+        }
+
+        /// <summary>
+        /// Makes the pseudo-terminal and links its slave side at path.
+        /// </summary>
+        public static void openPort(string path) {
             master = posix_openpt(O_RDWR | O_NOCTTY);
             grantpt(master);
             unlockpt(master);
@@ -44,9 +54,14 @@ namespace VM590Stub {
             // The slave side stays open here, as the library opens and closes the port for every
             // message.
             open(slave, O_RDWR | O_NOCTTY);
-            File.Delete(args[0]);
-            symlink(slave, args[0]);
+            File.Delete(path);
+            symlink(slave, path);
+        }
 
+        /// <summary>
+        /// Reads up to the next request frame with a right checksum and gives its data.
+        /// </summary>
+        public static byte[] readRequest() {
             while (true) {
                 if (readByte() != 2)
                     continue;
@@ -62,7 +77,7 @@ namespace VM590Stub {
                 // A frame whose checksum is wrong gets no answer.
                 if (readByte() != checksum || readByte() != 3)
                     continue;
-                answer(data);
+                return data;
             }
         }
 
@@ -102,7 +117,11 @@ namespace VM590Stub {
             foreach (byte b in data)
                 frame[data.Length + 3] ^= b;
             frame[data.Length + 4] = 3;
-            write(master, frame, (IntPtr)frame.Length);
+            sendBytes(frame);
+        }
+
+        public static void sendBytes(byte[] bytes) {
+            write(master, bytes, (IntPtr)bytes.Length);
         }
 
         static byte readByte() {
