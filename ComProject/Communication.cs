@@ -53,8 +53,7 @@ namespace ComProject
             try
             {
 
-                byte b = (byte)sp.ReadByte();
-                return b;
+                return (byte)sp.ReadByte();
             }
             catch (TimeoutException)
             {
