@@ -60,35 +60,35 @@ namespace ForestLib {
         }
 
         public void readNumber() {
-            int i = 0;
+            int checksum = 0;
             byte[] readBytes = new byte[7];
             readBytes[0] = 2;
             readBytes[1] = 2;
             readBytes[2] = 2;
             readBytes[3] = 78;
             // The check byte is the XOR of the command byte and the area byte.
-            i ^= 78;
-            i ^= (byte)area;
+            checksum ^= 78;
+            checksum ^= area;
             readBytes[4] = (byte)area;
-            readBytes[5] = (byte)i;
+            readBytes[5] = (byte)checksum;
             readBytes[6] = 3;
             Communication c = new Communication(readBytes, port);
             byte[] message = c.getMessage();
             // Unlike a tree read, an area read with no reply throws.
             if (message == null)
                 throw new System.IO.InvalidDataException();
-            long tempByte = message[1];
-            tempByte &= 3;
-            if (tempByte == 3)
-                tempByte = 768;
-            else if (tempByte == 2)
-                tempByte = 512;
-            else if (tempByte == 1)
-                tempByte = 256;
-            tempByte += message[2];
+            long highestIndex = message[1];
+            highestIndex &= 3;
+            if (highestIndex == 3)
+                highestIndex = 768;
+            else if (highestIndex == 2)
+                highestIndex = 512;
+            else if (highestIndex == 1)
+                highestIndex = 256;
+            highestIndex += message[2];
             // The reply holds the highest tree index, so one is added to get the count. Example:
             // high bits 2 and low byte 10 give 523.
-            number = (int)tempByte + 1;
+            number = (int)highestIndex + 1;
         }
         /// <summary>
         /// Returns the size of the tree array.

@@ -58,7 +58,7 @@ namespace ForestLib {
         /// <param name="area">The number of the area</param>
         /// <param name="port">The port for communication with VM590</param>
         public Tree(int tree, int area, string port) {
-            int i = 0;
+            int checksum = 0;
             // The area goes in the top five bits of the address byte. Bits 1 and 0 carry tree bits
             // 9 and 8, and the low byte goes separately. Example: area 2, tree 300 gives top byte
             // 17 and low byte 44.
@@ -81,12 +81,12 @@ namespace ForestLib {
             writeBytes[2] = 3;
             writeBytes[3] = 84;
             // The check byte is the XOR of the command byte and both address bytes.
-            i ^= 84;
-            i ^= topByte;
-            i ^= (byte)tree;
+            checksum ^= 84;
+            checksum ^= topByte;
+            checksum ^= tree;
             writeBytes[4] = topByte;
             writeBytes[5] = (byte)tree;
-            writeBytes[6] = (byte)i;
+            writeBytes[6] = (byte)checksum;
             writeBytes[7] = 3;
             Communication c = new Communication(writeBytes, port);
 
