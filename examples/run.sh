@@ -11,4 +11,4 @@ port=/tmp/vm590-example
 mono "$root/stubs/VM590Stub/bin/Debug/net48/VM590Stub.exe" $port "$root/stubs/sample.txt" &
 trap "kill $!" EXIT
 while [ ! -e $port ]; do sleep 0.1; done
-LD_PRELOAD="$root/stubs/ptyioctl.so" xvfb-run -a mono "$root/examples/bin/Debug/net48/Example.exe" $port "$out"
+LD_PRELOAD="$root/stubs/ptyioctl.so" xvfb-run -a -s -noreset mono "$root/examples/bin/Debug/net48/Example.exe" $port "$out"
